@@ -564,6 +564,7 @@ namespace KNmRcnarBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmRcnarWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKNmRcnarWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmRcnarWCF/AS_GetParams", ReplyAction="http://kactus/IKNmRcnarWCF/AS_GetParamsResponse")]
