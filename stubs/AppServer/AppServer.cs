@@ -92,12 +92,18 @@ namespace AppServer
             return Array.ConvertAll(Consulta(Db, "PRAGMA table_info(" + Tabla(tabla) + ")", null, -1), f => ((object[])f)[1]);
         }
 
+        // "@p1, @p2, ..." para n valores
+        static string Marcas(int n)
+        {
+            string[] marcas = new string[n];
+            for (int i = 0; i < n; i++)
+                marcas[i] = "@p" + (i + 1);
+            return string.Join(", ", marcas);
+        }
+
         object[] PorClave(string tabla, object[] claves, int max)
         {
-            string[] marcas = new string[claves.Length];
-            for (int i = 0; i < claves.Length; i++)
-                marcas[i] = "@p" + (i + 1);
-            return Consulta(Db, "SELECT * FROM " + Tabla(tabla) + " WHERE " + Tabla((string)Columnas(tabla)[0]) + " IN (" + string.Join(", ", marcas) + ")", claves, max);
+            return Consulta(Db, "SELECT * FROM " + Tabla(tabla) + " WHERE " + Tabla((string)Columnas(tabla)[0]) + " IN (" + Marcas(claves.Length) + ")", claves, max);
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -105,12 +111,9 @@ namespace AppServer
             List<object> errores = new List<object>();
             foreach (object[] fila in (object[])Delta)
             {
-                string[] marcas = new string[fila.Length];
-                for (int i = 0; i < fila.Length; i++)
-                    marcas[i] = "@p" + (i + 1);
                 try
                 {
-                    Ejecuta(Db, "INSERT OR REPLACE INTO " + Tabla(ProviderName) + " VALUES (" + string.Join(", ", marcas) + ")", fila);
+                    Ejecuta(Db, "INSERT OR REPLACE INTO " + Tabla(ProviderName) + " VALUES (" + Marcas(fila.Length) + ")", fila);
                 }
                 catch (SqliteException ex)
                 {
