@@ -63,15 +63,10 @@ namespace KNmRcnarBD
                 else
                     return resp;
             }
-            catch (TimeoutException) 
+            catch (TimeoutException ex) 
             {
                 InicializaServer();
-                object resp;
-                resp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (resp == null)
-                    return DBNull.Value;
-                else
-                    return resp;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -286,13 +281,13 @@ namespace KNmRcnarBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -343,6 +338,8 @@ namespace KNmRcnarBD
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<KNmRcnarBD.ServiceReference.IKNmRcnarWCF>(valueA, valueB ).Channel;
         }
         
@@ -505,16 +502,10 @@ namespace KNmRcnarBD
 				pDataOUT = (Object)arrTemp2;
 				return respuesta;
             }
-            catch (TimeoutException) 
+            catch (TimeoutException ex) 
             {
                 InicializaServer();
-                Object[] arrTemp1 = (Object[]) pDataIN;
-                Object[] arrTemp2;
-                
-				int respuesta = com.EjecutarSQL(arrTemp1, out arrTemp2, out pStError);
-				
-				pDataOUT = (Object) arrTemp2;
-				return respuesta;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

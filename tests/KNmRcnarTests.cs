@@ -1,7 +1,10 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
+using System.Threading;
 using AppServer;
 using KNmRcnarBD;
 using Xunit;
@@ -78,6 +81,30 @@ public class KNmRcnarTests : IDisposable
         Assert.Equal(1, leidas);
         param = new object[] { 1 };
         Assert.Equal(new object[] { new object[] { "one" } }, cliente.AS_GetRecords("t", -1, out leidas, 0, "SELECT b FROM t WHERE a = @p1", ref param, ref owner));
+    }
+
+    // The server applies the call only after the client has given up waiting: the call must not be sent again.
+    [Fact]
+    public void TimedOutWrite_IsNotSentAgain()
+    {
+        Sql("CREATE TABLE t(a)");
+        object owner = null;
+        int errores;
+        lock (servidor.Db)
+        {
+            CortaEspera();
+            Assert.Throws<COMException>(() => cliente.AS_ApplyUpdates("t", new object[] { new object[] { 1 } }, -1, out errores, ref owner));
+            CortaEspera();
+            Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "INSERT INTO t VALUES (2)" }, out salida, out error));
+        }
+        Thread.Sleep(500);
+        Assert.Equal(new object[] { new object[] { 1L }, new object[] { 2L } }, Sql("SELECT a FROM t ORDER BY a"));
+    }
+
+    void CortaEspera()
+    {
+        object com = typeof(KNmRcnar).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cliente);
+        ((IContextChannel)com).OperationTimeout = TimeSpan.FromSeconds(1);
     }
 
     [Fact]
