@@ -97,7 +97,7 @@ public class KNmRcnarTests : IDisposable
             CortaEspera();
             Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "INSERT INTO t VALUES (2)" }, out salida, out error));
         }
-        Thread.Sleep(500);
+        SpinWait.SpinUntil(() => Sql("SELECT a FROM t").Length == 2, 10000);
         Assert.Equal(new object[] { new object[] { 1L }, new object[] { 2L } }, Sql("SELECT a FROM t ORDER BY a"));
     }
 
