@@ -10,7 +10,7 @@ namespace KNmRcnarBD
     [Guid("267A2D48-4CA0-4E83-B573-FC5E4B5EFF59"), ComVisible(true)]
     public interface IKNmRcnar
     {      
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -33,8 +33,8 @@ namespace KNmRcnarBD
         Object g_data_in;
         Object g_data_out;
         string g_Txterror;
-        String g_valueA;
-        String g_valueB;
+        String g_host;
+        String g_port;
 
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -256,7 +256,7 @@ namespace KNmRcnarBD
 
         private void InicializaServer() 
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);          
         }
@@ -333,14 +333,14 @@ namespace KNmRcnarBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<KNmRcnarBD.ServiceReference.IKNmRcnarWCF>(valueA, valueB ).Channel;
+            com = new ServiceWrapper<KNmRcnarBD.ServiceReference.IKNmRcnarWCF>(host, port ).Channel;
         }
         
         public DateTime BuscarFechaServidor()

@@ -11,9 +11,9 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(Binding(), Address(valueA, valueB));
+            ChannelFactory<T> factory = new ChannelFactory<T>(Binding(), Address(host, port));
             KnownTypesBehavior.Apply(factory.Endpoint);
             Channel = factory.CreateChannel();
         }
