@@ -266,11 +266,10 @@ namespace KNmRcnarBD
             try
             {
                 g_data_in = p_data_in;
-                Object[] ptemp1 = (object[])p_data_in;                
-                Object[] ptemp2;
+                Object[] ptemp;
                 int respuesta;
-                respuesta = com.ProgramLogin(ptemp1, out ptemp2, out p_txtError);
-                p_data_out = ptemp2;
+                respuesta = com.ProgramLogin((object[])p_data_in, out ptemp, out p_txtError);
+                p_data_out = ptemp;
                 return respuesta;
             }            
             catch (FaultException ex) 
@@ -395,12 +394,11 @@ namespace KNmRcnarBD
         {
             try
             {
-                Object[] arrTemp1 = (Object[])pArrPrograma;
-                Object[] arrTemp2;
+                Object[] arrTemp;
 
-                com.BuscarPathProgramaArreglo(arrTemp1, pStParams, pStTipUsua, pStCodUsua, out arrTemp2);
+                com.BuscarPathProgramaArreglo((Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out arrTemp);
 
-                pDataOUT = (Object)arrTemp2;
+                pDataOUT = arrTemp;
             }            
             catch (FaultException ex) 
             {
@@ -424,12 +422,7 @@ namespace KNmRcnarBD
         {
             try
             {
-                Object[] arrTemp1 = (Object[])pDataIN;
-                int respuesta;
-
-                respuesta = com.GenerarRMT(arrTemp1);
-
-                return respuesta;
+                return com.GenerarRMT((Object[])pDataIN);
             }            
             catch (FaultException ex) 
             {
@@ -453,9 +446,7 @@ namespace KNmRcnarBD
         {
             try
             {
-                Object[] arrTemp1 = (Object[])pDataIN;
-                
-                com.AsignaEmpresa(arrTemp1);
+                com.AsignaEmpresa((Object[])pDataIN);
             }            
             catch (FaultException ex) 
             {
@@ -479,12 +470,11 @@ namespace KNmRcnarBD
         {
             try
             {
-                Object[] arrTemp1 = (Object[]) pDataIN;
-                Object[] arrTemp2;
+                Object[] arrTemp;
 				
-				int respuesta = com.EjecutarSQL(arrTemp1, out arrTemp2, out pStError);
+				int respuesta = com.EjecutarSQL((Object[]) pDataIN, out arrTemp, out pStError);
                 
-				pDataOUT = (Object) arrTemp2;
+				pDataOUT = arrTemp;
 				return respuesta;
             }
             catch (FaultException ex) 
@@ -494,12 +484,11 @@ namespace KNmRcnarBD
             catch (CommunicationException) 
             {
                 InicializaServer();
-                Object[] arrTemp1 = (Object[]) pDataIN;
-                Object[] arrTemp2;
+                Object[] arrTemp;
                 
-				int respuesta = com.EjecutarSQL(arrTemp1, out arrTemp2, out pStError);
+				int respuesta = com.EjecutarSQL((Object[]) pDataIN, out arrTemp, out pStError);
 				
-				pDataOUT = (Object)arrTemp2;
+				pDataOUT = arrTemp;
 				return respuesta;
             }
             catch (TimeoutException ex) 
